@@ -12,6 +12,14 @@ namespace Velbera
 {
     public static class WebData
     {
+        /// <summary>
+        /// Values of ItemRequsetPush.mode for the push server.
+        /// </summary>
+        public static class RequestType
+        {
+            public const int subscribe = 1;
+            public const int unsubscribe = 2;
+        }
 
         /// <summary>
         /// Never throws. Any failure comes back as BadGateway with the exception text in Messages

@@ -201,15 +201,34 @@ namespace Velbera
         public string Description { get; set; }
 
         /// <summary>
-        /// XmlSerializer cannot serialize a Dictionary; building a serializer for ItemProduct or
-        /// any type containing it (ItemSettings through ItemUser does not, but this one does)
-        /// throws at run time.
+        /// XmlSerializer cannot serialize a Dictionary, so it skips this one and writes InfoList
+        /// in its place, one Info element a pair.
+        /// </summary>
+        [XmlIgnore]
+        public Dictionary<string, string> Info { get; set; }
+
+        /// <summary>
+        /// An array, not a List: XmlSerializer fills a List through its getter, which here is a
+        /// copy, but assigns an array through the setter, which rebuilds Info.
         /// </summary>
         [XmlElement(ElementName = "Info")]
-        public Dictionary<string, string> Info { get; set; }
+        public ItemInfoPair[] InfoList
+        {
+            get { return Info?.Select(x => new ItemInfoPair { Key = x.Key, Value = x.Value }).ToArray(); }
+            set { Info = value?.ToDictionary(x => x.Key, x => x.Value); }
+        }
 
         [XmlElement(ElementName = "Favorite")]
         public bool Favorite { get; set; }
+    }
+
+    public class ItemInfoPair
+    {
+        [XmlAttribute(AttributeName = "Key")]
+        public string Key { get; set; }
+
+        [XmlAttribute(AttributeName = "Value")]
+        public string Value { get; set; }
     }
 
     [XmlRoot(ElementName = "volume")]

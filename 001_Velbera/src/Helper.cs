@@ -22,6 +22,10 @@ namespace Velbera
             }
 
         }
+        public static string UppercaseFirst(this string s)
+        {
+            return string.IsNullOrEmpty(s) ? s : char.ToUpper(s[0]) + s.Substring(1);
+        }
         public static T ToLocal<T>(this T item) where T : new()
         {
             try
@@ -170,6 +174,8 @@ namespace Velbera
         Combox,
         ComboxWithVal,
         EditText,
-        Date
+        Date,
+        incDate,
+        endDate
     }
 }

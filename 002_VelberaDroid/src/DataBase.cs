@@ -75,13 +75,13 @@ namespace Velbera.Droid
                     });
                 }
 
-                Global.Settings = new ItemSettings();
+                Global.Settings = new ItemSettings() { User = Global.Settings?.User };
                 Global.Settings.SettingsShows =
                     new System.Collections.Generic.List<ItemSettingsShow>()
                     {
                         new ItemSettingsShow()
                         {
-                            TypeView = ItemSettingsShowType.N,
+                            TypeView = ItemSettingsShowType.SettingsBrowerInfo,
                             Items = Global.DataBaseSettings.Fields.Field.Select(
                                 x => new ItemSettingsShowCell()
                                 {
@@ -92,7 +92,7 @@ namespace Velbera.Droid
                         },
                         new ItemSettingsShow()
                         {
-                            TypeView = ItemSettingsShowType.G,
+                            TypeView = ItemSettingsShowType.SettingsTypeSearch,
                             Items = Global.DataBaseSettings.Fields.Field.Select(
                                 x => new ItemSettingsShowCell()
                                 {
@@ -103,7 +103,7 @@ namespace Velbera.Droid
                         },
                         new ItemSettingsShow()
                         {
-                            TypeView = ItemSettingsShowType.L,
+                            TypeView = ItemSettingsShowType.SettingsInfoProduct,
                             Items = Global.DataBaseSettings.Fields.Field.Select(
                                 x => new ItemSettingsShowCell()
                                 {

@@ -4,7 +4,6 @@ using Android.OS;
 using System;
 using Android.Widget;
 using Android.Text;
-using Android.Text.Style;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.Widget;
 using Android.Webkit;
 using Android.OS;
@@ -14,10 +13,8 @@ using Android.Runtime;
 using Java.Lang;
 using Java.Util;
 
-using Xamarin.Insights;
 using Android.Support.V7.App;
 using Android.Support.V7.Widget;
-using Android.Support.V4.Media;
 using Android.Support.Design.Widget;
 
 namespace Velbera.Droid

@@ -5,7 +5,6 @@ using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.Widget;
 using Android.Webkit;
 using Android.OS;
@@ -15,10 +14,8 @@ using Android.Runtime;
 using Java.Lang;
 using Java.Util;
 
-using Xamarin.Insights;
 using Android.Support.V7.App;
 using Android.Support.V7.Widget;
-using Android.Support.V4.Media;
 using Android.Support.Design.Widget;
 using Android.Net;
 
@@ -65,7 +62,7 @@ namespace Velbera.Droid
 			{
 				// With no Detail entry in the settings, an empty ItemSettingsShow stands in, so
 				// only the picture and HTML keys pass the settings filter.
-				var itemShow = Global.Settings.SettingsShows.FirstOrDefault(x => x.TypeView == ItemSettingsShowType.Detail);
+				var itemShow = Global.Settings.SettingsShows.FirstOrDefault(x => x.TypeView == ItemSettingsShowType.SettingsInfoProduct);
 				if (itemShow == null)
 				{
 					itemShow = new ItemSettingsShow();

@@ -52,7 +52,7 @@ namespace Velbera.Droid
                            // A holder may be reused from a row that hid its value, so visibility
                            // is set on every bind.
                            FilterNormalView.TitleSub.Visibility = ViewStates.Visible;
-                           if (Items[position].TypeEdit == ItemFilterType.date)
+                           if (Items[position].TypeEdit == ItemFilterType.Date)
                            {
                                // Date values are parsed with the current culture and shown as day,
                                // full month name and year, e.g. "05 March 2021"; an unparseable

@@ -8,7 +8,6 @@ using Android.Widget;
 using System;
 using Android.Support.V7.App;
 using System.Collections.Generic;
-using Java.Nio;
 using System.Threading;
 using Android.Webkit;
 using Android.Net;
@@ -25,14 +24,20 @@ namespace Velbera.Droid
 		RecyclerView.LayoutManager mLayoutManager;
 
 		/// <summary>
-		/// Item is never assigned here, so the list shows nothing unless it is set elsewhere. The
-		/// click indices below depend on its order.
+		/// The click indices below depend on its order.
 		/// </summary>
 		List<string> Item { get; set; }
 
 		public FragmentBuyFullVersion(Android.Support.V7.App.AppCompatActivity context)
 		{
 			this.context = context;
+
+			Item = new List<string>()
+				{
+					context.GetString(Resource.String.full_version_item1),
+					context.GetString(Resource.String.full_version_item2),
+					context.GetString(Resource.String.full_version_item3)
+				};
 		}
 
 		public override void OnCreate(Bundle savedInstanceState)

@@ -9,7 +9,7 @@ using Android.Views;
 using Android.Widget;
 using Android.Content;
 using Android.Support.V7.Widget;
-using Android.Support.V7.Widget.Helper;
+using AlertDialog = Android.Support.V7.App.AlertDialog;
 
 namespace Velbera.Droid
 {
@@ -78,7 +78,7 @@ namespace Velbera.Droid
 					return;
 
 				switch (ItemFilters [position].TypeEdit) {
-				case ItemFilterType.Edit:
+				case ItemFilterType.Date:
 					var fragmentDatePicker = DatePickerFragment.NewInstance(delegate (DateTime time) {
 						// The date is stored through DateTime.ToString, so its text form follows
 						// the current culture. The same string is passed back to the picker as the
@@ -178,9 +178,9 @@ namespace Velbera.Droid
 				return;
 			
 			ItemFilters = new List<ItemFilter> ();
-			// Title and Title2 are heading rows with no Type or Name. The click switch has no case
+			// Section1 and Section2 are heading rows with no Type or Name. The click switch has no case
 			// for them, so tapping one does nothing.
-			ItemFilters.Add (new ItemFilter{ TypeEdit = ItemFilterType.Title});
+			ItemFilters.Add (new ItemFilter{ TypeEdit = ItemFilterType.Section1});
 			// Each field is added only when its Id exists in the settings. The order of these
 			// blocks sets the order of rows on screen. Option texts get their first letter
 			// upper-cased for display.
@@ -218,7 +218,7 @@ namespace Velbera.Droid
 				ItemFilters.Add (new ItemFilter{
 					Type    = "regdate",
 					Name    = Global.DataBaseSettings.Fields.Field.FirstOrDefault (x => x.Id == "regdate").Name,
-					TypeEdit = ItemFilterType.Edit});
+					TypeEdit = ItemFilterType.Date});
 			}
 			if (Global.DataBaseSettings.Fields.Field.FirstOrDefault (x => x.Id == "registrant") != null) {
 				ItemFilters.Add (new ItemFilter{
@@ -243,7 +243,7 @@ namespace Velbera.Droid
 			}
 			// Everything after this heading is listed under the second title, in the order added
 			// below.
-			ItemFilters.Add (new ItemFilter{ TypeEdit = ItemFilterType.Title2});
+			ItemFilters.Add (new ItemFilter{ TypeEdit = ItemFilterType.Section2});
 			if (Global.DataBaseSettings.Fields.Field.FirstOrDefault (x => x.Id == "concentration") != null) {
 				ItemFilters.Add (new ItemFilter{
 					Type    = "concentration",

@@ -33,13 +33,13 @@ namespace Velbera.Droid
 			switch (typeview)
 			{
 				case "SettingsBrowerInfo":
-					this.typeview = ItemSettingsShowType.BrowseResult;
+					this.typeview = ItemSettingsShowType.SettingsBrowerInfo;
 					break;
 				case "SettingsInfoProduct":
-					this.typeview = ItemSettingsShowType.Detail;
+					this.typeview = ItemSettingsShowType.SettingsInfoProduct;
 					break;
 				case "SettingsTypeSearch":
-					this.typeview = ItemSettingsShowType.ResultSearch;
+					this.typeview = ItemSettingsShowType.SettingsTypeSearch;
 					break;
 				default:
 					break;
@@ -83,13 +83,13 @@ namespace Velbera.Droid
 				// The titles match the menu strings in FragmentSettings for the same view type.
 				switch (typeview)
 				{
-					case ItemSettingsShowType.BrowseResult:
+					case ItemSettingsShowType.SettingsBrowerInfo:
 						context.SupportActionBar.Title = GetString(Resource.String.item3);
 						break;
-					case ItemSettingsShowType.Detail:
+					case ItemSettingsShowType.SettingsInfoProduct:
 						context.SupportActionBar.Title = GetString(Resource.String.item4);
 						break;
-					case ItemSettingsShowType.ResultSearch:
+					case ItemSettingsShowType.SettingsTypeSearch:
 						context.SupportActionBar.Title = GetString(Resource.String.item2);
 						break;
 					default:

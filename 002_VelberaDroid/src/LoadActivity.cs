@@ -39,9 +39,8 @@ namespace Velbera.Droid
 			wl.Acquire ();
 			base.OnCreate(savedInstanceState);
 			SetContentView(Resource.Layout.Load);
-			// A missing "FullLoad" extra means a full load. The splash screen puts it as a bool
-			// while this reads a string, so that extra comes back null here and parses as "true".
-			bool FullLoad = bool.Parse(Intent.GetStringExtra ("FullLoad")??"true");
+			// A missing "FullLoad" extra means a full load.
+			bool FullLoad = Intent.GetBooleanExtra ("FullLoad", true);
 			TextView textload = FindViewById<TextView> (Resource.Id.textload);
 			// The async lambda makes this an async-void body: task.Start() returns before the
 			// downloads finish, and awaiting the task would not wait for them.
@@ -88,9 +87,9 @@ namespace Velbera.Droid
 								String.Format (" {0}%",(int)(100f * args.PercentComplete)));
 						};
 						var downloadResult2 = await WebSupport.CreateDownloadTask (Global.DataBase.Getbase, progressReporter);
-						// A result of 0 from either download is treated as failure. It only warns;
-						// unpacking still runs on whatever file is present.
-						if (downloadResult == 0 || downloadResult2 == 0) {
+						// CreateDownloadTask returns 0 on success, so any other result is a failure. It
+						// only warns; unpacking still runs on whatever file is present.
+						if (downloadResult != 0 || downloadResult2 != 0) {
 							Statics.GetDialog (this, "Ошибка", "Неудалось получить последнию версию базы данных!", null).Show ();
 						}
 						RunOnUiThread(()=>textload.Text=GetString (Resource.String.message_unzip));

@@ -61,6 +61,7 @@ namespace Velbera.Droid
 
 			drawerLayout = FindViewById<DrawerLayout> (Resource.Id.main_activity_drawerlayout);
 			navigationView = FindViewById<NavigationView> (Resource.Id.main_activity_navigationview);
+			navigationView.Tag = (int)ElementsState.Normal;
 			navigationView.NavigationItemSelected += (sender, e) => {
 				e.MenuItem.SetChecked(true);
 				drawerLayout.CloseDrawers();
@@ -90,6 +91,13 @@ namespace Velbera.Droid
 							break;
 						case Resource.Id.menu_settings:
 							ShowFragment(new FragmentSettings(this));
+							break;
+						case Resource.Id.menu_profile:
+							ShowFragment(new FragmentProfile(this));
+							break;
+						case Resource.Id.menu_item6:
+							fragmentBuyFullVersion = new FragmentBuyFullVersion(this);
+							ShowFragment(fragmentBuyFullVersion);
 							break;
 						default:
 							ShowFragment(new FragmentMain(this));

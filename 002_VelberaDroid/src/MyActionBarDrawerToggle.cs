@@ -24,8 +24,8 @@ namespace Velbera.Droid
 
 		public override void OnDrawerOpened(View drawerView)
 		{
-			// Tag must be set to a boxed int or ElementsState value before any drawer event; a
-			// null or other type makes this cast throw.
+			// MainActivity sets Tag to (int)ElementsState.Normal; a null or other type makes this
+			// cast throw.
 			var state=(int)drawerView.Tag;
 			if (state == (int)ElementsState.Normal)
 				base.OnDrawerOpened (drawerView);
@@ -44,5 +44,10 @@ namespace Velbera.Droid
 			if (state == (int)ElementsState.Normal )
 			base.OnDrawerSlide (drawerView, slideOffset);
 		}
+	}
+
+	public enum ElementsState
+	{
+		Normal
 	}
 }

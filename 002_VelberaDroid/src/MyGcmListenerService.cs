@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Gms.Gcm;
 using Android.OS;
 using Android.Support.V7.App;
-using Android.Media;
 using Android.Util;
 
 namespace Velbera.Droid

@@ -40,6 +40,8 @@ namespace Velbera.Droid
 
 		void SendRegistrationToAppServer(string token)
 		{
+			Statics.TokenGCM = token;
+			Statics.SendRegistrationToAppServer(token);
 		}
 
 		void Subscribe(string token)

@@ -78,8 +78,7 @@ namespace Velbera.Droid
 						StartActivity (new Intent (Android.App.Application.Context, typeof(MainActivity)));
 					} else {
 						Intent MyIntent = new Intent (Android.App.Application.Context, typeof(LoadActivity));
-						// Put as a bool, but LoadActivity reads it with GetStringExtra, so there
-						// it arrives as null.
+						// false: a partial load, from the files already on disk.
 						MyIntent.PutExtra ("FullLoad", false);
 
 						StartActivity (MyIntent);
