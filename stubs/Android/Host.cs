@@ -94,14 +94,17 @@ namespace Android.App
 			}
 		}
 
-		/// <summary>Runs an action on the UI thread and waits for it.</summary>
+		/// <summary>Runs an action on the UI thread and waits for it; its exception comes back to the caller.</summary>
 		public static void Run(Action action)
 		{
+			Exception error = null;
 			using (var done = new ManualResetEventSlim())
 			{
-				Post(() => { try { action(); } finally { done.Set(); } });
+				Post(() => { try { action(); } catch (Exception e) { error = e; } finally { done.Set(); } });
 				done.Wait();
 			}
+			if (error != null)
+				throw error;
 		}
 
 		internal static void StartActivity(Intent intent)

@@ -22,7 +22,7 @@ namespace Velbera.Device
 {
 	public static class Program
 	{
-		static readonly TextWriter screen = Console.Out;
+		static TextWriter screen;
 		static readonly List<string> events = new List<string>();
 
 		public static int Main()
@@ -32,6 +32,7 @@ namespace Velbera.Device
 			// The app's storage is $HOME/Documents, the folder .NET gives for SpecialFolder.Personal.
 			Environment.SetEnvironmentVariable("HOME", data);
 			Directory.CreateDirectory(Path.Combine(data, "Documents"));
+			screen = Console.Out;
 			Console.SetOut(TextWriter.Synchronized(new StreamWriter(Path.Combine(data, "app.log"), true) { AutoFlush = true }));
 			Host.Output = line => { lock (events) events.Add(line); Print(line); };
 
@@ -246,7 +247,7 @@ namespace Velbera.Device
 			{
 				case CompoundButton check: return (check.Text + (check.Checked ? " [on]" : " [off]")).Trim();
 				case EditText edit: return edit.Text.Length > 0 ? edit.Text : edit.Hint != null ? "(" + edit.Hint + ")" : string.Empty;
-				case TextView text: return text.Text;
+				case TextView text: return text.Text.Replace("\n", " / ");
 				case ImageView image: return image.Bitmap != null ? Path.GetRelativePath(Path.Combine(Host.DataDir, "Documents"), image.Bitmap.Path)
 					: view.Id != 0 ? Name(view) : string.Empty;
 				case WebView web: return web.Url == null ? string.Empty : (web.Url + " | " + web.PageText()).Trim();
