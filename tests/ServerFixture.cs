@@ -39,11 +39,7 @@ namespace Velbera.Tests
                 if (process != null)
                     return BaseUrl;
 
-                var root = AppContext.BaseDirectory;
-                while (!File.Exists(Path.Combine(root, "Velbera.sln")))
-                    root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar)) ?? throw new FileNotFoundException("Velbera.sln");
-                var configuration = typeof(ServerFixture).Assembly.GetCustomAttribute<AssemblyConfigurationAttribute>().Configuration;
-                var dll = Path.Combine(root, "stubs", "Server", "bin", configuration, "net10.0", "Server.dll");
+                var dll = Built("Server");
 
                 var listener = new TcpListener(IPAddress.Loopback, 0);
                 listener.Start();
@@ -86,6 +82,16 @@ namespace Velbera.Tests
             Global.APIDB = Rebase(links[1], server);
             Global.APIPush = Rebase(links[2], server);
             Global.LoadData("mobileDevice");
+        }
+
+        /// <summary>The built dll of a stand-in in stubs/, in the tests' own configuration.</summary>
+        public static string Built(string name)
+        {
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "Velbera.sln")))
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar)) ?? throw new FileNotFoundException("Velbera.sln");
+            var configuration = typeof(ServerFixture).Assembly.GetCustomAttribute<AssemblyConfigurationAttribute>().Configuration;
+            return Path.Combine(root, "stubs", name, "bin", configuration, "net10.0", name + ".dll");
         }
 
         static string Rebase(string link, Uri server)
