@@ -47,6 +47,9 @@ namespace Velbera.Device
 			Host.Start(app, data);
 			var launcher = app.GetTypes().First(t => Host.Attribute(t)?.MainLauncher == true);
 			Application.Context.StartActivity(new Intent(Application.Context, launcher));
+			// The launcher does its start-up work in the background, then opens the first screen.
+			for (var until = DateTime.UtcNow.AddSeconds(30); DateTime.UtcNow < until && (Host.Top == null || Host.Top.GetType() == launcher); )
+				Thread.Sleep(50);
 			Host.WaitIdle();
 
 			string line;
