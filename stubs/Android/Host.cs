@@ -19,6 +19,7 @@ namespace Android.App
 		static readonly List<(DateTime due, long seq, Action action)> queue = new List<(DateTime, long, Action)>();
 		static long seq;
 		static bool running;
+		static int services;
 		static Thread uiThread;
 
 		public static Assembly AppAssembly { get; private set; }
@@ -81,7 +82,7 @@ namespace Android.App
 			}
 		}
 
-		/// <summary>Waits until the UI thread has had nothing due for a short while.</summary>
+		/// <summary>Waits until the UI thread has had nothing due, and no started service has run, for a short while.</summary>
 		public static void WaitIdle(int quietMillis = 150)
 		{
 			var quietSince = DateTime.UtcNow;
@@ -89,7 +90,7 @@ namespace Android.App
 			{
 				Thread.Sleep(10);
 				lock (gate)
-					if (running || queue.Any(x => x.due <= DateTime.UtcNow))
+					if (running || services > 0 || queue.Any(x => x.due <= DateTime.UtcNow))
 						quietSince = DateTime.UtcNow;
 			}
 		}
@@ -157,7 +158,8 @@ namespace Android.App
 		internal static void StartService(Intent intent)
 		{
 			var service = (Service)Activator.CreateInstance(intent.Component, true);
-			ThreadPool.QueueUserWorkItem(o => service.PerformStart(intent));
+			lock (gate) services++;
+			ThreadPool.QueueUserWorkItem(o => { try { service.PerformStart(intent); } finally { lock (gate) services--; } });
 		}
 
 		/// <summary>The app's service that listens for the given intent action.</summary>
