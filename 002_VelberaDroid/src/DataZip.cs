@@ -25,7 +25,7 @@ namespace Velbera.Droid
                         var dirpath = System.IO.Path.GetDirectoryName(item.Name);
                         var filepath = System.IO.Path.GetFileName(item.Name);
 
-                        dirpath = System.IO.Path.Combine(path, dirpath);
+                        dirpath = System.IO.Path.Combine(subdir != null ? System.IO.Path.Combine(path, subdir) : path, dirpath);
 
                         if (!IsInsideFolder(path, dirpath))
                             continue;

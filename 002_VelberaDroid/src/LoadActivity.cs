@@ -20,7 +20,7 @@ namespace Velbera.Droid
 	/// loaded and opens the main screen, or on any failure resets settings and opens the main
 	/// screen anyway.
 	/// </summary>
-	[Activity(Label = "@string/app_name", Icon = "@drawable/icon", ScreenOrientation = ScreenOrientation.Portrait)]
+	[Activity(Label = "@string/app_name", Icon = "@drawable/icon", NoHistory = true, ScreenOrientation = ScreenOrientation.Portrait)]
 	public class LoadActivity : AppCompatActivity
 	{
 		private bool doubleBackToExitPressedOnce;
