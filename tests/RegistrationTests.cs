@@ -11,18 +11,21 @@ namespace Velbera.Tests
         static string NewEmail() => Guid.NewGuid().ToString("N") + "@example.ru";
 
         [Fact]
-        public void ANewUserRegistersWithARegionAndPicksThenSignsIn()
+        public void ANewUserRegistersWithARegionAndPicksAndAfterARestartSignsIn()
         {
             var email = NewEmail();
-            var shown = new Phone().Run(Form.Concat(new[] { "type regName Пётр", "type regEmail " + email, "type regPassword secret1",
+            var phone = new Phone();
+            var shown = phone.Run(Form.Concat(new[] { "type regName Пётр", "type regEmail " + email, "type regPassword secret1",
                 "tap regRegion", "row ListView 2", "tap regKindOfActivity",
                 "tap ButtonChoiceOfKindOfActivityLivestock", "row mListView 1", "back",
                 "tap ButtonChoiceOfKindOfActivityAny", "row mListView 0", "row mListView 2", "back", "back", "screen",
-                "tap regButton", "wait AuthorizationActivity", "type atLogin " + email, "type atPassword secret1", "tap atbutLogin",
-                "wait activity: MainActivity 60", "screen" }).ToArray());
+                "tap regButton", "wait AuthorizationActivity" }).ToArray());
             Assert.Contains("regRegionText: Ростовская область", shown);
             Assert.Contains("regKindOfActivityText: Свиноводство, Агроном, Дистрибьютор средств защиты растений", shown);
             Assert.Contains("toast: Регистрация прошла успешно", shown);
+            shown = phone.Run("wait StartScreen", "screen", "tap buttonStartScreenAuthorization", "type atLogin " + email, "type atPassword secret1",
+                "tap atbutLogin", "wait activity: MainActivity 60", "screen");
+            Assert.StartsWith("activity: StartScreen", shown.Substring(shown.IndexOf("activity: ")));
             Assert.Contains("mListView[0]: Том 0: Гербициды", shown);
             Assert.True(ServerFixture.WaitForOutput("registered: " + email + " Пётр {\"0\":\"3\",\"1\":\"12\",\"2\":\"\",\"3\":\"31,33\"}"));
         }

@@ -51,6 +51,7 @@ namespace Velbera.Tests
                 info.ArgumentList.Add(dll);
                 info.ArgumentList.Add("--urls");
                 info.ArgumentList.Add(BaseUrl);
+                info.Environment["VELBERA_DATA"] = Path.Combine(Path.GetTempPath(), "velbera-test-server-" + port);
                 process = Process.Start(info);
                 DataReceivedEventHandler add = (s, e) => { if (e.Data != null) lock (output) output.Add(e.Data); };
                 process.OutputDataReceived += add;

@@ -118,7 +118,6 @@ namespace Velbera.Droid
 								Global.Settings = new ItemSettings();
 							}
 							Global.Settings.User = ItemUser;
-							DataFile.SaveOnlySettings();
 							Toast.MakeText (this, GetString (Resource.String.dlg_reg_success), ToastLength.Long).Show();
 							Finish();
 						}

@@ -16,9 +16,9 @@ namespace Velbera.Server
         // Status codes as the app reads them.
         const int Ok = 1, Unknown = 2, Refused = 2, WrongPassword = 5, Bad = 0;
 
-        readonly string data;
+        readonly string data, usersFile;
 
-        // Users by e-mail; kept in memory only, so a restart forgets them.
+        // Users by e-mail; kept in usersFile too, so a restart remembers them.
         readonly ConcurrentDictionary<string, User> users = new ConcurrentDictionary<string, User>(StringComparer.OrdinalIgnoreCase);
 
         class User
@@ -29,9 +29,17 @@ namespace Velbera.Server
             public Dictionary<string, string> Answers;
         }
 
-        public Portal(string data)
+        static readonly JsonSerializerOptions Kept = new JsonSerializerOptions { IncludeFields = true };
+
+        public Portal(string data, string usersFile)
         {
             this.data = data;
+            this.usersFile = usersFile;
+            if (File.Exists(usersFile))
+            {
+                foreach (var user in JsonSerializer.Deserialize<User[]>(File.ReadAllText(usersFile), Kept))
+                    users[user.Email] = user;
+            }
         }
 
         public async Task Handle(HttpContext ctx)
@@ -131,6 +139,11 @@ namespace Velbera.Server
             {
                 Console.WriteLine("registration refused: " + user.Email + " is already registered");
                 return Refused;
+            }
+            lock (users)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(usersFile));
+                File.WriteAllText(usersFile, JsonSerializer.Serialize(users.Values, Kept));
             }
             Console.WriteLine("registered: " + user.Email + " " + user.Name + " " + JsonSerializer.Serialize(user.Answers, Reply.Readable));
             return Ok;

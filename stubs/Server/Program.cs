@@ -22,7 +22,9 @@ namespace Velbera.Server
 
             // The data folder is copied beside Server.dll, so the server runs from any folder.
             var data = Path.Combine(AppContext.BaseDirectory, "data");
-            var portal = new Portal(data);
+            // Registered users are kept in the phone's storage, so a first launch (that folder deleted) starts with none.
+            var storage = Environment.GetEnvironmentVariable("VELBERA_DATA") ?? Path.Combine(Path.GetTempPath(), "velbera-device");
+            var portal = new Portal(data, Path.Combine(storage, "server-users.json"));
             var catalogue = new Catalogue(data);
             var push = new Push();
 
