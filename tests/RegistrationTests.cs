@@ -25,7 +25,7 @@ namespace Velbera.Tests
             Assert.Contains("toast: Регистрация прошла успешно", shown);
             shown = phone.Run("wait StartScreen", "screen", "tap buttonStartScreenAuthorization", "type atLogin " + email, "type atPassword secret1",
                 "tap atbutLogin", "wait activity: MainActivity 60", "screen");
-            Assert.StartsWith("activity: StartScreen", shown.Substring(shown.IndexOf("activity: ")));
+            Assert.StartsWith("activity: StartScreen", shown);
             Assert.Contains("mListView[0]: Том 0: Гербициды", shown);
             Assert.True(ServerFixture.WaitForOutput("registered: " + email + " Пётр {\"0\":\"3\",\"1\":\"12\",\"2\":\"\",\"3\":\"31,33\"}"));
         }
