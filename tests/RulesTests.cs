@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Android.App;
 using Android.Content;
@@ -42,15 +46,35 @@ namespace Velbera.Tests
             Options = new ItemDataSettingOptions { Option = options.Select((x, i) => new ItemDataSettingOption { Val = (11 + i).ToString(), Text = x }).ToList() }
         };
 
-        // Starts LoadActivity and waits until a new MainActivity is on top or a dialog shows.
-        static Activity Load()
+        // Starts LoadActivity and waits until a new MainActivity is on top, or a dialog shows where the load ends in one.
+        static Activity Load(bool endsInDialog = false)
         {
             Assert.True(host.Value);
             var (before, dialogs) = (Host.Activities.ToArray(), Host.Dialogs.Count);
             Host.Run(() => Application.Context.StartActivity(new Intent(Application.Context, typeof(LoadActivity))));
-            for (var end = DateTime.Now.AddSeconds(30); DateTime.Now < end && Host.Dialogs.Count == dialogs && !(Host.Top is MainActivity && !before.Contains(Host.Top)); Thread.Sleep(50)) { }
+            for (var end = DateTime.Now.AddSeconds(30); DateTime.Now < end && (!endsInDialog || Host.Dialogs.Count == dialogs) && !(Host.Top is MainActivity && !before.Contains(Host.Top)); Thread.Sleep(50)) { }
             Host.WaitIdle();
             return Host.Top;
+        }
+
+        // A catalogue whose version answer names a settings archive that the server doesn't have.
+        static string CatalogueWithoutSettings()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var answer = Encoding.UTF8.GetBytes("<base><getsettings>" + ServerFixture.BaseUrl + "/files/none_s.zip</getsettings><getbase>" + ServerFixture.BaseUrl + "/files/pia_bd.zip</getbase></base>");
+            ThreadPool.QueueUserWorkItem(o =>
+            {
+                while (true)
+                    using (var client = listener.AcceptTcpClient())
+                    using (var stream = client.GetStream())
+                    {
+                        for (var reader = new StreamReader(stream); !string.IsNullOrEmpty(reader.ReadLine());) { }
+                        stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + answer.Length + "\r\nConnection: close\r\n\r\n"));
+                        stream.Write(answer);
+                    }
+            });
+            return "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/mapihandbooks.php";
         }
 
         [Fact]
@@ -67,14 +91,30 @@ namespace Velbera.Tests
             Assert.Equal(6, Global.ReferenceNormals.Count);
 
             Host.NetworkOn = false;
-            try { Assert.IsType<LoadActivity>(Load()); }
+            try { Assert.IsType<LoadActivity>(Load(true)); }
             finally { Host.NetworkOn = true; }
             Assert.Contains(Host.Dialogs, d => d.MessageText == Host.GetString(Resource.String.Message2));
+            Assert.Empty(Host.WakeLocks);
 
             Global.APIDB = ServerFixture.BaseUrl + "/missing.php";
             Assert.IsType<MainActivity>(Load());
             Assert.False(Global.Settings.db_loaded);
             Assert.Contains(Host.Dialogs, d => d.MessageText == "Неудалось получить последнию версию базы данных!");
+
+            // A settings archive that can't be had only warns; the local settings are parsed, and when they name no
+            // picture or page archive, nothing is unpacked for them.
+            Global.Settings.User = new ItemUser { Name = "Иван" };
+            Global.APIDB = CatalogueWithoutSettings();
+            var settings = File.ReadAllText(Doc("pia_s.xml"));
+            foreach (var local in new[] { settings, Regex.Replace(settings, "<(urlpic|urlhtml)>.*?</\\1>", "") })
+            {
+                File.WriteAllText(Doc("pia_s.xml"), local);
+                var warnings = Host.Dialogs.Count(d => d.MessageText == "Неудалось получить последнию версию базы данных!");
+                Assert.IsType<MainActivity>(Load());
+                Assert.Equal(warnings + 1, Host.Dialogs.Count(d => d.MessageText == "Неудалось получить последнию версию базы данных!"));
+                Assert.True(Global.Settings.db_loaded);
+                Assert.Equal("Иван", Global.Settings.User.Name);
+            }
         }
 
         [Fact]
@@ -83,17 +123,18 @@ namespace Velbera.Tests
             File.WriteAllText(Doc("t_s.xml"), "<settings><fields><field><name>название</name><id>title</id><default>1</default></field>"
                 + "<field><name>том</name><id>type2</id><default>0</default><options><option val=\"1\">Гербициды</option><option val=\"2\">фунгициды</option></options></field></fields></settings>");
             File.WriteAllText(Doc("t_bd.xml"), "<base><prep><id>7</id><title>А</title><type2>гербициды</type2><urlhtml>a.htm</urlhtml><urlhtml>b.htm</urlhtml><pav>x</pav></prep>"
-                + "<prep><id>8</id><title>Б</title><type2>фунгициды</type2><reklama>1</reklama></prep></base>");
+                + "<prep><id>8</id><title>Б</title><type2>фунгициды</type2><reklama>1</reklama></prep><prep><id>9</id></prep></base>");
             Global.Settings = new ItemSettings { User = new ItemUser { Name = "Иван" }, db_loaded = true };
 
             DataBase.Load("t_s.xml", "t_bd.xml");
 
             var first = Global.DataProduct[0].data;
-            Assert.Equal(new[] { "title", "type2", "urlhtml", "urlhtml2", "reklama" }, first.Keys);
+            Assert.Equal(new[] { "title", "type2", "urlhtml", "urlhtml2", "pav", "reklama" }, first.Keys);
             Assert.Equal("b.htm", first["urlhtml2"]);
             Assert.Equal("0", first["reklama"]);
             Assert.Equal("1", Global.DataProduct[1].data["reklama"]);
-            Assert.Equal(new[] { 7, 8 }, Global.ReferenceNormals.Select(x => x.Number));
+            Assert.Equal("0", Global.DataProduct[2].data["reklama"]);
+            Assert.Equal(new[] { 7, 8, 0 }, Global.ReferenceNormals.Select(x => x.Number));
             Assert.Equal(new[] { "Том 0: гербициды", "Том 1: фунгициды" }, Global.Volumes.Select(x => x.Title + " " + x.SubTitle));
             Assert.Equal("Иван", Global.Settings.User.Name);
             Assert.False(Global.Settings.db_loaded);
@@ -182,20 +223,20 @@ namespace Velbera.Tests
             Global.DataBaseSettings = new ItemDataSettingSettings { Fields = new ItemDataSettingFields { Field = new List<ItemDataSettingField> {
                 Field("title", "название"), Field("vendor", "производитель", "ооо «агрохим»"), Field("new", "новинка", "новинка"), Field("pav", "пав"), Field("culture", "культура") } } };
             Global.Settings = new ItemSettings { SettingsShows = new List<ItemSettingsShow> { new ItemSettingsShow { TypeView = ItemSettingsShowType.SettingsInfoProduct,
-                Items = new[] { "title", "vendor", "new", "pav", "reklama", "id" }.Select(x => new ItemSettingsShowCell { groupType = x, IsShow = true }).ToList() } } };
+                Items = new[] { "title", "vendor", "new", "pav", "reklama", "id", "dose" }.Select(x => new ItemSettingsShowCell { groupType = x, IsShow = true }).ToList() } } };
             var info = new Dictionary<string, string> { { "id", "1" }, { "title", "агрострел" }, { "culture", "ячмень" }, { "vendor", "11" }, { "new", "99" },
-                { "pav", " " }, { "reklama", "1" }, { "urlpic", "blank.png" }, { "urlhtml", "a.htm" }, { "urlhtml2", "b.htm" } };
+                { "pav", " " }, { "reklama", "1" }, { "dose", "2 л/га" }, { "urlpic", "blank.png" }, { "urlhtml", "a.htm" }, { "urlhtml2", "b.htm" } };
             var activity = new MainActivity();
             var adapter = new DetailAdapter(activity, new ItemProduct { Info = info });
 
-            Assert.Equal(new[] { 0, 0, 0, 1, 2, 2 }, Enumerable.Range(0, adapter.ItemCount).Select(adapter.GetItemViewType));
-            var shown = Enumerable.Range(0, 3).Select(i =>
+            Assert.Equal(new[] { 0, 0, 0, 0, 1, 2, 2 }, Enumerable.Range(0, adapter.ItemCount).Select(adapter.GetItemViewType));
+            var shown = Enumerable.Range(0, 4).Select(i =>
             {
                 var holder = (DetailHolder)adapter.OnCreateViewHolder(new Android.Support.V7.Widget.RecyclerView(activity), 0);
                 adapter.OnBindViewHolder(holder, i);
                 return holder.Title.Text + ":" + holder.TitleSub.Text;
             });
-            Assert.Equal(new[] { "название:Агрострел", "производитель:Ооо «агрохим»", "новинка:" }, shown);
+            Assert.Equal(new[] { "название:Агрострел", "производитель:Ооо «агрохим»", "новинка:", "dose:2 л/га" }, shown);
         }
     }
 }

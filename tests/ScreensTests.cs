@@ -35,11 +35,13 @@ namespace Velbera.Tests
         public void PromotionsComeFromTheServerOpenOneAndSayWhenOffline()
         {
             var shown = new Phone().SignIn("menu menu_speshal", "screen", "rowtap mListView 1 butMore", "screen",
-                "back", "network off", "menu menu_speshal", "screen");
+                "back", "rowtap mListView 0 butMore", "back", "screen", "network off", "menu menu_speshal", "screen");
 
             Assert.Contains("activity: MainActivity: Акции\nmListView[0]: Скидка 10% на гербициды | До конца месяца", shown);
             Assert.Contains("mListView[1]: Новинка сезона: Жукобой | Жукобой  защищает ячмень", shown);
             Assert.Contains("activity: MainActivity: Акция\ntvTitle: Новинка сезона: Жукобой\ntVTitleSub: Жукобой  защищает", shown);
+            // Shown again, the list's "more" opens its promotion once: one back returns to the list.
+            Assert.StartsWith("MainActivity: Акции\n", shown.Split("activity: ")[3]);
             Assert.Contains("dialog: Ошибка\n  Нет подключения к интернету\n", shown);
         }
 

@@ -98,10 +98,9 @@ namespace Velbera
             {
                 if (ReferenceFavorite == null)
                     ReferenceFavorite = new List<ItemProduct>();
-                // Contains uses reference equality because ItemProduct does not override Equals,
-                // so a copy made with the copy constructor is added again even with the same
-                // Number.
-                if (!ReferenceFavorite.Contains(item))
+                // Matched by Number, like Remove and Check, so a copy of a stored product is not
+                // added again.
+                if (ReferenceFavorite.FirstOrDefault(x => x.Number == item.Number) == null)
                     ReferenceFavorite.Add(item);
                 return true;
             }

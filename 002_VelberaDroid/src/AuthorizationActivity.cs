@@ -91,7 +91,7 @@ namespace Velbera.Droid
 
 					if ( ! Statics.InternetAccess()){
 						RunOnUiThread(() => {
-							progress.Hide();
+							progress.Dismiss();
 							Statics.GetDialog(this, GetString(Resource.String.dialog_title_error), GetString(Resource.String.dlg_no_internet), null).Show();
 						});
 						return;
@@ -101,7 +101,7 @@ namespace Velbera.Droid
 					var res = WebData.PostAuth(Email, Statics.CreateMD5(Password), Global.Devicetype);
 					RunOnUiThread(() => {
 						editTextPassword.Text = string.Empty;
-						progress.Hide();
+						progress.Dismiss();
 						if (res.HasValue)
 						{ 
 							switch (res.Value)

@@ -19,7 +19,7 @@ namespace Velbera.Droid
         {
             if (File.Exists(Path.Combine(path, nameFileSettings)))
             {
-                var stream = new StreamReader(Path.Combine(path, nameFileSettings));
+                using var stream = new StreamReader(Path.Combine(path, nameFileSettings));
                 Global.DataBaseSettings = new ItemDataSettingSettings();
                 Global.DataBaseSettings = (ItemDataSettingSettings)new XmlSerializer(typeof(ItemDataSettingSettings)).Deserialize(stream);
                 stream.Close();
@@ -27,12 +27,12 @@ namespace Velbera.Droid
 
             if (File.Exists(Path.Combine(path, nameFileDB)))
             {      
-                var stream = new StreamReader(Path.Combine(path, nameFileDB));
+                using var stream = new StreamReader(Path.Combine(path, nameFileDB));
                 var data = XDocument.Parse(stream.ReadToEnd());
                 Global.DataProduct = new System.Collections.Generic.List<ItemDataProduct>();
                 foreach (var book in data.Element("base").Elements("prep")) 
                 {
-                    var item1 = new ItemDataProduct();
+                    var item1 = new ItemDataProduct() { data = new System.Collections.Generic.Dictionary<string, string>() };
                     foreach (var item in book.Elements()) 
                     {
                         if (item.Name.LocalName == "id")
@@ -45,7 +45,7 @@ namespace Velbera.Droid
                             if (item.Name.LocalName == "urlhtml" && item1.data.Keys.FirstOrDefault(x => x == "urlhtml") != null) 
                             {
                                 item1.data.Add("urlhtml2", item.Value);
-                                break;
+                                continue;
                             }
                             item1.data.Add(item.Name.LocalName, item.Value);
                         }

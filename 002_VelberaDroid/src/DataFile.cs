@@ -29,7 +29,7 @@ namespace Velbera.Droid
 			try
 			{
 				var serializer = new XmlSerializer(data.GetType());
-				var stream = new StreamWriter(Path.Combine(path, name + ".xml"));
+				using var stream = new StreamWriter(Path.Combine(path, name + ".xml"));
 				serializer.Serialize(stream, data);
 				stream.Close();
 				Console.WriteLine(name + " success save");
@@ -115,7 +115,7 @@ namespace Velbera.Droid
 			{
 				if (File.Exists(Path.Combine(path, "ReferenceNormals.xml")))
 				{
-					var stream = new StreamReader(Path.Combine(path, "ReferenceNormals.xml"));
+					using var stream = new StreamReader(Path.Combine(path, "ReferenceNormals.xml"));
 
 					if (Global.ReferenceNormals == null)
 						Global.ReferenceNormals = new System.Collections.Generic.List<ItemProduct>();
@@ -126,7 +126,7 @@ namespace Velbera.Droid
 
 				if (File.Exists(Path.Combine(path, "ReferenceFavorite.xml")))
 				{
-					var stream = new StreamReader(Path.Combine(path, "ReferenceFavorite.xml"));
+					using var stream = new StreamReader(Path.Combine(path, "ReferenceFavorite.xml"));
 
 					if (Global.ReferenceFavorite == null)
 						Global.ReferenceFavorite = new System.Collections.Generic.List<ItemProduct>();
@@ -137,7 +137,7 @@ namespace Velbera.Droid
 
 				if (File.Exists(Path.Combine(path, "Settings.xml")))
 				{
-					var stream = new StreamReader(Path.Combine(path, "Settings.xml"));
+					using var stream = new StreamReader(Path.Combine(path, "Settings.xml"));
 
 					if (Global.Settings == null)
 						Global.Settings = new ItemSettings();
@@ -148,7 +148,7 @@ namespace Velbera.Droid
 
 				if (File.Exists(Path.Combine(path, "DataBase.xml")))
 				{
-					var stream = new StreamReader(Path.Combine(path, "DataBase.xml"));
+					using var stream = new StreamReader(Path.Combine(path, "DataBase.xml"));
 
 					if (Global.DataBase == null)
 						Global.DataBase = new ItemDataBase();
@@ -159,7 +159,7 @@ namespace Velbera.Droid
 
 				if (File.Exists(Path.Combine(path, "DataBaseSettings.xml")))
 				{
-					var stream = new StreamReader(Path.Combine(path, "DataBaseSettings.xml"));
+					using var stream = new StreamReader(Path.Combine(path, "DataBaseSettings.xml"));
 
 					if (Global.DataBaseSettings == null)
 						Global.DataBaseSettings = new ItemDataSettingSettings();
@@ -170,7 +170,7 @@ namespace Velbera.Droid
 
 				if (File.Exists(Path.Combine(path, "DataProduct.xml")))
 				{
-					var stream = new StreamReader(Path.Combine(path, "DataProduct.xml"));
+					using var stream = new StreamReader(Path.Combine(path, "DataProduct.xml"));
 
 					if (Global.DataProduct == null)
 						Global.DataProduct = new System.Collections.Generic.List<ItemDataProduct>();

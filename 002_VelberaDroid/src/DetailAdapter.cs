@@ -124,10 +124,14 @@ namespace Velbera.Droid
 				// HTML values are file names relative to the "pia" folder under DataFile.path, for
 				// example DataFile.path/pia/page.htm.
 				var pathFile = System.IO.Path.Combine(System.IO.Path.Combine(DataFile.path, "pia"), GetInfo.ElementAt(position).Value);
-				// When the file is missing, the recycled WebView keeps whatever it showed before.
+				// When the file is missing, a blank page replaces whatever the recycled WebView showed.
 				if (DataFile.FileExists(pathFile))
 				{
 					DetailWebHolder.webview.LoadUrl("file://" + pathFile);
+				}
+				else
+				{
+					DetailWebHolder.webview.LoadUrl("about:blank");
 				}
 			}
 			else
@@ -137,8 +141,9 @@ namespace Velbera.Droid
 
 				if (Global.DataBaseSettings != null)
 				{
-					// The title is the display name of the field whose Id equals the key.
-					DetailHolder.Title.Text = Global.DataBaseSettings.Fields.Field.FirstOrDefault(x => x.Id == GetInfo.ElementAt(position).Key).Name;
+					// The title is the display name of the field whose Id equals the key, or the key
+					// when no field has it.
+					DetailHolder.Title.Text = Global.DataBaseSettings.Fields.Field.FirstOrDefault(x => x.Id == GetInfo.ElementAt(position).Key)?.Name ?? GetInfo.ElementAt(position).Key;
 				}
 				else
 				{

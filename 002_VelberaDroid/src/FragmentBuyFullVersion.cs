@@ -93,7 +93,7 @@ namespace Velbera.Droid
 
 								context.RunOnUiThread(() =>
 								{
-									progressDialog.Hide();
+									progressDialog.Dismiss();
 
 									if (result)
 									{

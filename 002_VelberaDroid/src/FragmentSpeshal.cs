@@ -76,7 +76,7 @@ namespace Velbera.Droid
 
 				if ( ! Statics.InternetAccess()){
 					context.RunOnUiThread(() => {
-						progress.Hide();
+						progress.Dismiss();
 						Statics.GetDialog(context, context.GetString(Resource.String.dialog_title_error), context.GetString(Resource.String.dlg_no_internet), null).Show();
 					});
 					return;
@@ -87,7 +87,7 @@ namespace Velbera.Droid
 				context.RunOnUiThread(() => {
 					mAdapter.items = Helper.ToLocal(Global.DataReklama);
 					mAdapter.NotifyDataSetChanged();
-					progress.Hide();
+					progress.Dismiss();
 				});
 			});
 		}
@@ -110,6 +110,10 @@ namespace Velbera.Droid
 		{
 			View itemView = LayoutInflater.From (parent.Context).Inflate (Resource.Layout.card_speshal,parent, false);
 			var holder = new SpeshalDefaultCardHolder(itemView,OnClick);
+			// Wired once a holder: a rebound holder's button opens the item of the row it shows now.
+			holder.ButtonMore.Click += (sender, e) => {
+				(context as MainActivity).ShowFragment(typeof(FragmentSpeshalDetail), items[holder.Position], null, null);
+			};
 			return holder;
 		}
 
@@ -118,10 +122,6 @@ namespace Velbera.Droid
 			var h = holder as SpeshalDefaultCardHolder;
 			h.Title.Text = items[position].Title;
 			h.TitleSub.TextFormatted = Android.Text.Html.FromHtml(items[position].TitleSub);
-
-			h.ButtonMore.Click += (sender, e) => {
-				(context as MainActivity).ShowFragment(typeof(FragmentSpeshalDetail), items[position], null, null);
-			};
 		}
 
 		public override int ItemCount

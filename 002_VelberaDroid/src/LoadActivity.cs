@@ -32,9 +32,9 @@ namespace Velbera.Droid
 				Window.AddFlags (WindowManagerFlags.DrawsSystemBarBackgrounds);
 			}
 			PowerManager pm = (PowerManager)GetSystemService(Context.PowerService);
-			// Keeps the screen and CPU awake for the whole download and unpack. Both the success
-			// and the catch path release it, so any new exit path out of the task must release it
-			// too.
+			// Keeps the screen and CPU awake for the whole download and unpack. The no-internet, the
+			// success and the catch path release it, so any new exit path out of the task must
+			// release it too.
 			var wl = pm.NewWakeLock(WakeLockFlags.Full, "TAG");
 			wl.Acquire ();
 			base.OnCreate(savedInstanceState);
@@ -46,10 +46,11 @@ namespace Velbera.Droid
 			// downloads finish, and awaiting the task would not wait for them.
 			Task task = new Task (async () =>
 				{
-					// With no internet the dialog is shown and nothing else happens; the wake lock
-					// stays held and no next screen is opened.
+					// With no internet the wake lock is released and the dialog is shown; no next
+					// screen is opened.
 					if(!Statics.InternetAccess())
 					{
+						wl.Release ();
 						RunOnUiThread(()=>Statics.GetDialog(this, 
 							GetString (Resource.String.info),
 							GetString (Resource.String.Message2),null).Show());
@@ -90,7 +91,7 @@ namespace Velbera.Droid
 						// CreateDownloadTask returns 0 on success, so any other result is a failure. It
 						// only warns; unpacking still runs on whatever file is present.
 						if (downloadResult != 0 || downloadResult2 != 0) {
-							Statics.GetDialog (this, "Ошибка", "Неудалось получить последнию версию базы данных!", null).Show ();
+							RunOnUiThread(()=>Statics.GetDialog (this, "Ошибка", "Неудалось получить последнию версию базы данных!", null).Show ());
 						}
 						RunOnUiThread(()=>textload.Text=GetString (Resource.String.message_unzip));
 						// The local archive name is the last segment of the URL, e.g.
@@ -152,19 +153,25 @@ namespace Velbera.Droid
 							};
 							var downloadResult5 = await WebSupport.CreateDownloadTask (Global.DataBaseSettings.Urlhtml, progressReporter);
 						}
-						// Unpacking does not check Urlpic or Urlhtml for null, unlike the download
-						// steps above; a null URL throws here and lands in the catch.
+						// Like the download steps above, unpacking skips a picture or page archive that
+						// the settings do not name.
 						RunOnUiThread(()=>textload.Text=GetString (Resource.String.message_unzip));
-						Console.WriteLine ("[UnZipFile] {0}", Global.DataBaseSettings.Urlpic.Split ('/').LastOrDefault ());
-						DataZip.UnZipFile (Global.DataBaseSettings.Urlpic.Split ('/').LastOrDefault (), "piapic");
-						File.Delete (Path.Combine (DataFile.path,
-							Global.DataBaseSettings.Urlpic.Split ('/').LastOrDefault ()));
-						Console.WriteLine ("[Remove] {0}", Global.DataBaseSettings.Urlpic.Split ('/').LastOrDefault ());
-						Console.WriteLine ("[UnZipFile] {0}", Global.DataBaseSettings.Urlhtml.Split ('/').LastOrDefault ());
-						DataZip.UnZipFile (Global.DataBaseSettings.Urlhtml.Split ('/').LastOrDefault (),"pia");
-						File.Delete (Path.Combine (DataFile.path,
-							Global.DataBaseSettings.Urlhtml.Split ('/').LastOrDefault ()));
-						Console.WriteLine ("[Remove] {0}", Global.DataBaseSettings.Urlhtml.Split ('/').LastOrDefault ());
+						if(Global.DataBaseSettings.Urlpic != null)
+						{
+							Console.WriteLine ("[UnZipFile] {0}", Global.DataBaseSettings.Urlpic.Split ('/').LastOrDefault ());
+							DataZip.UnZipFile (Global.DataBaseSettings.Urlpic.Split ('/').LastOrDefault (), "piapic");
+							File.Delete (Path.Combine (DataFile.path,
+								Global.DataBaseSettings.Urlpic.Split ('/').LastOrDefault ()));
+							Console.WriteLine ("[Remove] {0}", Global.DataBaseSettings.Urlpic.Split ('/').LastOrDefault ());
+						}
+						if(Global.DataBaseSettings.Urlhtml != null)
+						{
+							Console.WriteLine ("[UnZipFile] {0}", Global.DataBaseSettings.Urlhtml.Split ('/').LastOrDefault ());
+							DataZip.UnZipFile (Global.DataBaseSettings.Urlhtml.Split ('/').LastOrDefault (),"pia");
+							File.Delete (Path.Combine (DataFile.path,
+								Global.DataBaseSettings.Urlhtml.Split ('/').LastOrDefault ()));
+							Console.WriteLine ("[Remove] {0}", Global.DataBaseSettings.Urlhtml.Split ('/').LastOrDefault ());
+						}
 
 					}
 					// The flag is saved only after every step succeeded, so an interrupted load is

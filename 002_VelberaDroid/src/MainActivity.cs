@@ -291,7 +291,7 @@ namespace Velbera.Droid
 			}
 
 			if (doubleBackToExitPressedOnce) {
-				base.OnBackPressed ();
+				Finish ();
 				return;
 			}
 			doubleBackToExitPressedOnce = true;

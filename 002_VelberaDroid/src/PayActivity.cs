@@ -72,7 +72,7 @@ namespace Velbera.Droid
 				{
 					RunOnUiThread(() =>
 					{
-						progressDialog.Hide();
+						progressDialog.Dismiss();
 						//No internet access.
 						Statics.GetDialog(this, GetString(Resource.String.app_error_no_internet), GetString(Resource.String.app_error_no_internet_message), null).Show();
 					});
@@ -83,7 +83,7 @@ namespace Velbera.Droid
 				int? result = WebData.PostRegistrationKey(key, Global.Devicetype);
 				RunOnUiThread(() =>
 				{
-					progressDialog.Hide();
+					progressDialog.Dismiss();
 					if (result != null)
 					{
 						switch ((int)result)

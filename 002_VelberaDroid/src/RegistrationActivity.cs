@@ -100,7 +100,7 @@ namespace Velbera.Droid
 
 					if ( ! Statics.InternetAccess()){
 						RunOnUiThread(() => {
-							progress.Hide();
+							progress.Dismiss();
 							Statics.GetDialog(this, GetString(Resource.String.dialog_title_error), GetString(Resource.String.dlg_no_internet), null).Show();
 						});
 						return;
@@ -108,7 +108,7 @@ namespace Velbera.Droid
 
 					var res = WebData.PostRegistration(Email, Statics.CreateMD5(Password), Name, answers);
 					RunOnUiThread(() => {
-						progress.Hide();
+						progress.Dismiss();
 						if (res.HasValue && res.Value == 1)
 						{
 							ItemUser.Name = Name;
@@ -172,7 +172,7 @@ namespace Velbera.Droid
 			ThreadPool.QueueUserWorkItem (o => {
 				if ( ! Statics.InternetAccess()){
 					RunOnUiThread(() => {
-						progress.Hide();
+						progress.Dismiss();
 						Statics.GetDialog(this, GetString(Resource.String.dialog_title_error), GetString(Resource.String.dlg_no_internet), null).Show();
 					});
 					return;
@@ -180,7 +180,7 @@ namespace Velbera.Droid
 
 				var res = WebData.GetProfileData();
 				RunOnUiThread(() => {
-					progress.Hide();
+					progress.Dismiss();
 					if (!res)
 						Statics.GetDialog(this, GetString(Resource.String.dialog_title_error), GetString(Resource.String.dlg_reg_profile_error), null).Show();
 				});

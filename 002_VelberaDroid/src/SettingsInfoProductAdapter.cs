@@ -39,6 +39,11 @@ namespace Velbera.Droid
 		{
 			View itemView = LayoutInflater.From (parent.Context).Inflate (Resource.Layout.card_setting_swipch,parent, false);
 			var holder = new DefaultSwitchHolder(itemView,OnClick);
+			// Wired once a holder: a rebound holder's switch changes the item of the row it shows now.
+			holder.Switch.CheckedChange += (sender, e) => {
+				items.ElementAt (holder.Position).IsShow = e.IsChecked;
+				DataFile.SaveOnlySettings();
+			};
 			return holder;
 		}
 
@@ -48,10 +53,6 @@ namespace Velbera.Droid
 			var item = items.ElementAt (position);
 			h.Title.Text = item.Name;
 			h.Switch.Checked = item.IsShow;
-			h.Switch.CheckedChange += (sender, e) => {
-				item.IsShow = e.IsChecked;
-				DataFile.SaveOnlySettings();
-			};
 		}
 			
 		public override int ItemCount

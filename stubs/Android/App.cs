@@ -59,7 +59,14 @@ namespace Android.App
 		public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
 		public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
 		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-		public virtual void OnBackPressed() => Finish();
+		/// <summary>As on a phone: back pops the fragment back stack first, and finishes the activity when it is empty.</summary>
+		public virtual void OnBackPressed()
+		{
+			if (FragmentManager.BackStackEntryCount > 0)
+				FragmentManager.PopBackStack();
+			else
+				Finish();
+		}
 
 		public void SetContentView(int layoutResID) => ContentView = LayoutInflater.Inflate(layoutResID, null);
 
@@ -217,7 +224,13 @@ namespace Android.App
 	/// <summary>A window over the activity, listed by the Host while it shows.</summary>
 	public class Dialog : Java.Lang.Object
 	{
-		public Dialog(Context context) { Owner = context; }
+		/// <summary>As on a phone, a dialog is made on the UI thread: no other thread has a looper for its handler.</summary>
+		public Dialog(Context context)
+		{
+			if (!Host.OnUiThread)
+				throw new InvalidOperationException("Can't create handler inside thread that has not called Looper.prepare()");
+			Owner = context;
+		}
 
 		public Context Owner { get; }
 		public string TitleText { get; protected set; }

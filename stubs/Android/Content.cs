@@ -159,8 +159,8 @@ namespace Android.OS
 		public class WakeLock : Java.Lang.Object
 		{
 			public bool IsHeld { get; private set; }
-			public void Acquire() => IsHeld = true;
-			public void Release() => IsHeld = false;
+			public void Acquire() { IsHeld = true; lock (Host.WakeLocks) Host.WakeLocks.Add(this); }
+			public void Release() { IsHeld = false; lock (Host.WakeLocks) Host.WakeLocks.Remove(this); }
 		}
 	}
 }

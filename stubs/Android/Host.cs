@@ -30,6 +30,7 @@ namespace Android.App
 		public static readonly List<Dialog> Dialogs = new List<Dialog>();
 		public static readonly List<Notification> Notifications = new List<Notification>();
 		public static readonly HashSet<string> Topics = new HashSet<string>();
+		public static readonly List<Android.OS.PowerManager.WakeLock> WakeLocks = new List<Android.OS.PowerManager.WakeLock>();
 		public static Activity Top { get { lock (Activities) return Activities.LastOrDefault(); } }
 
 		public static void Start(Assembly app, string dataDir)

@@ -130,7 +130,8 @@ namespace Android.Support.V7.Widget
 		public LinearLayoutManager(Context context) { }
 	}
 
-	/// <summary>Shows a row per adapter item: its view type, a new holder and its binding, again after NotifyDataSetChanged.</summary>
+	/// <summary>Shows a row per adapter item: its view type, a holder and its binding. After NotifyDataSetChanged the rows'
+	/// holders are bound again, each to a row of its own view type, as a RecyclerView reuses them.</summary>
 	public class RecyclerView : ViewGroup
 	{
 		Adapter adapter;
@@ -148,16 +149,21 @@ namespace Android.Support.V7.Widget
 		{
 			this.adapter = adapter;
 			adapter.Attached.Add(this);
+			Holders.Clear();
 			Rebuild();
 		}
 
 		internal void Rebuild()
 		{
 			RemoveAllViews();
+			var scrap = Holders.ToList();
 			Holders.Clear();
 			for (var i = 0; i < adapter.ItemCount; i++)
 			{
-				var holder = adapter.OnCreateViewHolder(this, adapter.GetItemViewType(i));
+				var type = adapter.GetItemViewType(i);
+				var holder = scrap.FirstOrDefault(h => h.ItemViewType == type) ?? adapter.OnCreateViewHolder(this, type);
+				scrap.Remove(holder);
+				holder.ItemViewType = type;
 				holder.Position = i;
 				adapter.OnBindViewHolder(holder, i);
 				foreach (var decoration in decorations)
@@ -189,6 +195,7 @@ namespace Android.Support.V7.Widget
 
 			public View ItemView { get; }
 			public int Position { get; internal set; }
+			public int ItemViewType { get; internal set; }
 		}
 
 		public abstract class LayoutManager : Java.Lang.Object { }
