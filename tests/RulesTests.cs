@@ -237,6 +237,12 @@ namespace Velbera.Tests
                 return holder.Title.Text + ":" + holder.TitleSub.Text;
             });
             Assert.Equal(new[] { "название:Агрострел", "производитель:Ооо «агрохим»", "новинка:", "dose:2 л/га" }, shown);
+
+            // After a failed load the settings have no field lists: the card keeps its picture and pages, and the switches list nothing.
+            Global.Settings = new ItemSettings();
+            Assert.Equal(0, new SettingsInfoProductAdapter(activity, ItemSettingsShowType.SettingsInfoProduct).ItemCount);
+            adapter = new DetailAdapter(activity, new ItemProduct { Info = info });
+            Assert.Equal(new[] { 1, 2, 2 }, Enumerable.Range(0, adapter.ItemCount).Select(adapter.GetItemViewType));
         }
     }
 }

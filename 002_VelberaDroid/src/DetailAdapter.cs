@@ -65,7 +65,7 @@ namespace Velbera.Droid
 				var itemShow = Global.Settings.SettingsShows.FirstOrDefault(x => x.TypeView == ItemSettingsShowType.SettingsInfoProduct);
 				if (itemShow == null)
 				{
-					itemShow = new ItemSettingsShow();
+					itemShow = new ItemSettingsShow() { Items = new List<ItemSettingsShowCell>() };
 				}
 
 				// Entries keyed "reklama" or "id", and entries with empty values, are never shown.

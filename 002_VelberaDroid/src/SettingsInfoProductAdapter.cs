@@ -29,7 +29,7 @@ namespace Velbera.Droid
 		List<ItemSettingsShowCell> items
 		{
 			get { 
-				return Global.Settings.SettingsShows.FirstOrDefault (x => x.TypeView == typeview).Items;
+				return Global.Settings.SettingsShows?.FirstOrDefault (x => x.TypeView == typeview)?.Items;
 			}
 		}
 
