@@ -44,7 +44,7 @@ namespace Velbera.Droid
             var currentDate = oldFrag ?? DateTime.Now;
             DatePickerDialog dialog;
             // The themed dialog is used only above API level 19.
-            if((int)Build.VERSION.SdkInt > 19)
+            if(Build.VERSION.SdkInt > BuildVersionCodes.Kitkat)
                 dialog = new DatePickerDialog(Activity, Resource.Style.DatePickerDialogTheme, this, currentDate.Year, currentDate.Month - 1, currentDate.Day);
             else
                 dialog = new DatePickerDialog(Activity, this, currentDate.Year, currentDate.Month - 1, currentDate.Day);

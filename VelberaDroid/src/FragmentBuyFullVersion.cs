@@ -69,7 +69,7 @@ namespace Velbera.Droid
 							ProgressDialog progressDialog;
 
 							// Above API 19, the dialog takes the AppCompat dialog style.
-							if ((int)Build.VERSION.SdkInt > 19)
+							if (Build.VERSION.SdkInt > BuildVersionCodes.Kitkat)
 							{
 								progressDialog = new ProgressDialog(context, Resource.Style.AppCompatDialogStyle);
 							}

@@ -59,7 +59,7 @@ namespace Velbera.Droid
 				Toast.MakeText(context, Items[position], ToastLength.Short).Show();
 			};
 
-			mRecyclerView.AddItemDecoration(new VerticalSpaceItemDecoration((int)5));
+			mRecyclerView.AddItemDecoration(new VerticalSpaceItemDecoration(5));
 			mRecyclerView.SetAdapter(mAdapter);
 
 			// Global.Settings may be unset; create it so the User check below cannot throw.

@@ -52,7 +52,7 @@ namespace Velbera.Droid
 		public override void OnResume()
 		{
 			if (context.GetType () == typeof(MainActivity)) {
-				(context as MainActivity).SupportActionBar.Title = GetString (Resource.String.speshal_actionbar_title);
+				context.SupportActionBar.Title = GetString (Resource.String.speshal_actionbar_title);
 				(context as MainActivity).ToolbarLoad (GetType ());
 			}
 			LoadData ();

@@ -26,7 +26,7 @@ namespace Velbera.Droid
 		private bool doubleBackToExitPressedOnce;
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
-			if((int)Android.OS.Build.VERSION.SdkInt>=21)
+			if(Android.OS.Build.VERSION.SdkInt>=BuildVersionCodes.Lollipop)
 			{
 				Window.ClearFlags (WindowManagerFlags.TranslucentStatus);
 				Window.AddFlags (WindowManagerFlags.DrawsSystemBarBackgrounds);
@@ -59,7 +59,7 @@ namespace Velbera.Droid
 					RunOnUiThread(()=>textload.Text=GetString (Resource.String.message_load_apps));
 					// The database descriptor is fetched outside the try, so a failure here does
 					// not reach the catch below.
-					var data = WebData.GetDataBase ("pia");
+					var data = WebData.GetDataBase (Global.db);
 					try
 					{
 					Global.DataBase = data;

@@ -16,7 +16,7 @@ namespace Velbera.Droid
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
 			//For Android Status Bar
-			if ((int)Build.VERSION.SdkInt >= 21)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
 			{
 				this.Window.ClearFlags(WindowManagerFlags.TranslucentStatus);
 				this.Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
@@ -53,7 +53,7 @@ namespace Velbera.Droid
 		{
 			ProgressDialog progressDialog;
 			// The styled dialog is used only above API 19.
-			if ((int)Build.VERSION.SdkInt > 19)
+			if (Build.VERSION.SdkInt > BuildVersionCodes.Kitkat)
 			{
 				progressDialog = new ProgressDialog(this, Resource.Style.ProgressDialogStyle);
 			}

@@ -16,7 +16,7 @@ namespace Velbera.Droid
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
 			//For Android Status Bar
-			if ((int)Build.VERSION.SdkInt >= 21)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
 			{
 				this.Window.ClearFlags(WindowManagerFlags.TranslucentStatus);
 				this.Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);

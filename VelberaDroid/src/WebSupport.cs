@@ -72,7 +72,7 @@ namespace Velbera.Droid
 
 		public float PercentComplete
 		{
-			get { return (float)BytesReceived / (float)TotalBytes; }
+			get { return (float)BytesReceived / TotalBytes; }
 		}
 
 		public string Filename { get; private set; }
