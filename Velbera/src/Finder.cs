@@ -46,10 +46,7 @@ namespace Velbera
             }
             catch (Exception ex)
             {
-                var exp = ex.ToString();
-
-                var Error = new ItemRequest { Code = System.Net.HttpStatusCode.BadGateway, Messages = exp, Content = null };
-                return Error;
+                return new ItemRequest { Code = System.Net.HttpStatusCode.BadGateway, Messages = ex.ToString(), Content = null };
             }
 
         }
@@ -83,15 +80,12 @@ namespace Velbera
                 using (var reader = new StreamReader(webException.Response.GetResponseStream()))
                     responseText = reader.ReadToEnd();
 
-                var exp = webException.ToString();
-
-                var Error = new ItemRequest
+                return new ItemRequest
                 {
                     Code = System.Net.HttpStatusCode.BadGateway,
-                    Messages = exp,
+                    Messages = webException.ToString(),
                     Content = responseText
                 };
-                return Error;
             }
         }
 
@@ -121,15 +115,12 @@ namespace Velbera
                 using (var reader = new StreamReader(webException.Response.GetResponseStream()))
                     responseText = reader.ReadToEnd();
 
-                var exp = webException.ToString();
-
-                var Error = new ItemRequest
+                return new ItemRequest
                 {
                     Code = System.Net.HttpStatusCode.BadGateway,
-                    Messages = exp,
+                    Messages = webException.ToString(),
                     Content = responseText
                 };
-                return Error;
             }
         }
 

@@ -160,9 +160,7 @@ namespace Velbera
         {
             // Throws ArgumentNullException on null text; the request builders catch it and return
             // null.
-            var tBytes = System.Text.Encoding.UTF8.GetBytes(text);
-            string encodedText = Convert.ToBase64String(tBytes);
-            return encodedText;
+            return Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text));
         }
     }
 

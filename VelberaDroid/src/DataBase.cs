@@ -20,7 +20,6 @@ namespace Velbera.Droid
             if (File.Exists(Path.Combine(path, nameFileSettings)))
             {
                 using var stream = new StreamReader(Path.Combine(path, nameFileSettings));
-                Global.DataBaseSettings = new ItemDataSettingSettings();
                 Global.DataBaseSettings = (ItemDataSettingSettings)new XmlSerializer(typeof(ItemDataSettingSettings)).Deserialize(stream);
                 stream.Close();
             }

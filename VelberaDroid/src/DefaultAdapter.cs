@@ -46,8 +46,7 @@ namespace Velbera.Droid
 			var itemView = LayoutInflater.From(parent.Context).
 						Inflate(Resource.Layout.cardDefaultNormal, parent, false);
 
-			var vh = new DefaultNormalHolder(itemView, OnClick);
-			return vh;
+			return new DefaultNormalHolder(itemView, OnClick);
 		}
 
 		public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

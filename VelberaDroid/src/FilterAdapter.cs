@@ -27,8 +27,7 @@ namespace Velbera.Droid
             View itemView = LayoutInflater.From(parent.Context).Inflate(viewType == 1 ? Resource.Layout.FilterNormal_ListItem : Resource.Layout.FilterHeader_ListItem, parent, false);
 
             // Both layouts go through the same holder, so each must contain TxtText and TxtValue.
-            FilterNormalHolder normalRuleHolder = new FilterNormalHolder(itemView, OnClick);
-                return normalRuleHolder;
+            return new FilterNormalHolder(itemView, OnClick);
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

@@ -53,7 +53,7 @@ namespace Velbera.Droid
 
 			mRecyclerView = view.FindViewById<RecyclerView>(Resource.Id.recyclerView);
 
-			var mLayoutManager = new LinearLayoutManager(context); // LayoutManager
+			mLayoutManager = new LinearLayoutManager(context);
 			mRecyclerView.SetLayoutManager(mLayoutManager);
 
 			mAdapter = new DefaultAdapter(context, Item);

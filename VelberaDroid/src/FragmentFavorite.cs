@@ -57,7 +57,7 @@ namespace Velbera.Droid
 
 			mRecyclerView = view.FindViewById<RecyclerView>(Resource.Id.recyclerView);
 
-			var mLayoutManager = new LinearLayoutManager(context); // LayoutManager
+			mLayoutManager = new LinearLayoutManager(context);
 			mRecyclerView.SetLayoutManager(mLayoutManager);
 
 			mAdapter = new ReferenceAdapter(context, Items);

@@ -109,8 +109,7 @@ namespace Velbera.Droid
         {
             // Every row uses the region row layout, whatever the list holds.
             View itemView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.ItemRegionNormal, parent, false);
-            RegionNormalHolder vh = new RegionNormalHolder(itemView, OnClick);
-            return vh;
+            return new RegionNormalHolder(itemView, OnClick);
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

@@ -59,7 +59,7 @@ namespace Velbera.Droid
 
 			mRecyclerView = view.FindViewById<RecyclerView>(Resource.Id.recyclerView);
 
-			var mLayoutManager = new LinearLayoutManager(context); // LayoutManager
+			mLayoutManager = new LinearLayoutManager(context);
 			mRecyclerView.SetLayoutManager(mLayoutManager);
 
 			mAdapter = new SettingsInfoProductAdapter(context, typeview);

@@ -122,7 +122,7 @@ namespace Velbera.Droid
 								RunOnUiThread (() => textload.Text = GetString (Resource.String.message_load_apps)+
 									String.Format (" {0}%",(int)(100f * args.PercentComplete)));
 							};
-							var downloadResult3 = await WebSupport.CreateDownloadTask ( Global.DataBaseSettings.Apps, progressReporter);
+							await WebSupport.CreateDownloadTask ( Global.DataBaseSettings.Apps, progressReporter);
 						}
 						if(Global.DataBaseSettings.Urlpic != null)
 						{
@@ -136,7 +136,7 @@ namespace Velbera.Droid
 								RunOnUiThread (() => textload.Text = GetString (Resource.String.message_load)+
 									String.Format (" {0}%",(int)(100f * args.PercentComplete)));
 							};
-							var downloadResult4 = await WebSupport.CreateDownloadTask (
+							await WebSupport.CreateDownloadTask (
 								Global.DataBaseSettings.Urlpic, progressReporter);
 						}
 						if(Global.DataBaseSettings.Urlhtml != null)
@@ -151,7 +151,7 @@ namespace Velbera.Droid
 								RunOnUiThread (() => textload.Text = GetString (Resource.String.message_load_html)+
 									String.Format (" {0}%",(int)(100f * args.PercentComplete)));
 							};
-							var downloadResult5 = await WebSupport.CreateDownloadTask (Global.DataBaseSettings.Urlhtml, progressReporter);
+							await WebSupport.CreateDownloadTask (Global.DataBaseSettings.Urlhtml, progressReporter);
 						}
 						// Like the download steps above, unpacking skips a picture or page archive that
 						// the settings do not name.

@@ -68,9 +68,7 @@ namespace Velbera.Droid
 
 		public static string EncodeTo64(string text)
 		{
-			byte[] temp0 = System.Text.UTF8Encoding.UTF8.GetBytes (text);
-			string temp1 = System.Convert.ToBase64String (temp0);
-			return temp1;
+			return System.Convert.ToBase64String (System.Text.UTF8Encoding.UTF8.GetBytes (text));
 		}
 		public static bool IsPlayServicesAvailable(Activity main)
 		{

@@ -37,9 +37,7 @@ namespace Velbera.Droid
                                     progessReporter.Report(new DownloadBytesProgress(fileName, bytesReceived, totalBytes));
                             }
 
-                            var rr = new byte[ms.ToArray().Length];
-                            Array.Copy(ms.ToArray(), rr, ms.ToArray().Length);
-                            DataFile.SaveFileBytes(webClient.ResponseHeaders["Content-Disposition"].Split('=')[1], rr);
+                            DataFile.SaveFileBytes(webClient.ResponseHeaders["Content-Disposition"].Split('=')[1], ms.ToArray());
                             await Task.Yield();
                         }
 
