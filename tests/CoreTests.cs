@@ -15,13 +15,13 @@ namespace Velbera.Tests
         [Fact]
         public void ParseDataForRegistration_FillsTheFourLists()
         {
-            Global.Regions = Global.KindOfActivityLivestocks = Global.ButtonKindOfActivityCrops = Global.ButtonKindOfActivityAnys = null;
+            Global.Regions = Global.KindOfActivityLivestocks = Global.KindOfActivityCrops = Global.KindOfActivityAnys = null;
             Assert.True(DataInit.ParseDataForRegistration(Anketa));
             Assert.Equal(new[] { "Минск", "Гомель" }, Global.Regions.ConvertAll(x => x.Name));
             Assert.Equal(2, Global.Regions[1].Number);
             Assert.Equal(3, Global.KindOfActivityLivestocks[0].Number);
-            Assert.Equal(4, Global.ButtonKindOfActivityCrops[0].Number);
-            Assert.Equal("c", Global.ButtonKindOfActivityAnys[0].Name);
+            Assert.Equal(4, Global.KindOfActivityCrops[0].Number);
+            Assert.Equal("c", Global.KindOfActivityAnys[0].Name);
         }
 
         [Fact]

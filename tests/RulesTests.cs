@@ -169,7 +169,7 @@ namespace Velbera.Tests
             DataFile.SaveAll();
             Global.ReferenceNormals = null; Global.Settings = null; Global.DataBase = null; Global.DataBaseSettings = null;
 
-            Assert.True(DataFile.DateBaseLoad());
+            Assert.True(DataFile.DataBaseLoad());
             Assert.Equal("Жукобой", Global.ReferenceNormals.Single().Title);
             Assert.True(Global.Settings.db_loaded);
             Assert.Equal(ItemSettingsShowType.SettingsTypeSearch, Global.Settings.SettingsShows[0].TypeView);

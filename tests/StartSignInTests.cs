@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Velbera.Tests
 {
-    /// <summary>The written screens' jobs (issue 8): start, sign-in, key, data load and push, each through the device.</summary>
+    /// <summary>Start, sign-in, key, data load and push, each through the device.</summary>
     public class StartSignInTests
     {
         static string Token(Phone phone) => File.ReadAllText(Path.Combine(phone.Data, ".device", "token"));

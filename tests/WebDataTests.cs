@@ -43,8 +43,8 @@ namespace Velbera.Tests
             Assert.True(WebData.GetProfileData());
             Assert.Contains(Global.Regions, x => x.Name == "Краснодарский край" && x.Number == 2);
             Assert.NotEmpty(Global.KindOfActivityLivestocks);
-            Assert.NotEmpty(Global.ButtonKindOfActivityCrops);
-            Assert.NotEmpty(Global.ButtonKindOfActivityAnys);
+            Assert.NotEmpty(Global.KindOfActivityCrops);
+            Assert.NotEmpty(Global.KindOfActivityAnys);
         }
 
         [Fact]

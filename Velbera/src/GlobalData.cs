@@ -37,10 +37,10 @@ namespace Velbera
         public static List<ItemCheck> KindOfActivityLivestocks { get; set; }
         
         // должность в хозяйтсве
-        public static List<ItemCheck> ButtonKindOfActivityCrops { get; set; }
+        public static List<ItemCheck> KindOfActivityCrops { get; set; }
 
         // должность в компании или ассоциации
-        public static List<ItemCheck> ButtonKindOfActivityAnys { get; set; }
+        public static List<ItemCheck> KindOfActivityAnys { get; set; }
 
         // объемы продукции в кг
         public static List<ItemVolume> Volumes { get; set; }

@@ -29,31 +29,31 @@ namespace Velbera.Droid
                 using var stream = new StreamReader(Path.Combine(path, nameFileDB));
                 var data = XDocument.Parse(stream.ReadToEnd());
                 Global.DataProduct = new System.Collections.Generic.List<ItemDataProduct>();
-                foreach (var book in data.Element("base").Elements("prep")) 
+                foreach (var prep in data.Element("base").Elements("prep")) 
                 {
-                    var item1 = new ItemDataProduct() { data = new System.Collections.Generic.Dictionary<string, string>() };
-                    foreach (var item in book.Elements()) 
+                    var product = new ItemDataProduct() { data = new System.Collections.Generic.Dictionary<string, string>() };
+                    foreach (var item in prep.Elements()) 
                     {
                         if (item.Name.LocalName == "id")
-                            item1.id = item.Value;
+                            product.id = item.Value;
                         else
                         {
-                            if(item1.data == null)
-                                item1.data = new System.Collections.Generic.Dictionary<string, string>();
+                            if(product.data == null)
+                                product.data = new System.Collections.Generic.Dictionary<string, string>();
                             
-                            if (item.Name.LocalName == "urlhtml" && item1.data.Keys.FirstOrDefault(x => x == "urlhtml") != null) 
+                            if (item.Name.LocalName == "urlhtml" && product.data.Keys.FirstOrDefault(x => x == "urlhtml") != null) 
                             {
-                                item1.data.Add("urlhtml2", item.Value);
+                                product.data.Add("urlhtml2", item.Value);
                                 continue;
                             }
-                            item1.data.Add(item.Name.LocalName, item.Value);
+                            product.data.Add(item.Name.LocalName, item.Value);
                         }
                     }
-                    if (!item1.data.Keys.Contains("reklama")) 
+                    if (!product.data.Keys.Contains("reklama")) 
                     {
-                        item1.data.Add("reklama", "0");
+                        product.data.Add("reklama", "0");
                     }
-                    Global.DataProduct.Add(item1);
+                    Global.DataProduct.Add(product);
                 }
                 stream.Close();
             }

@@ -109,7 +109,7 @@ namespace Velbera.Droid
 			}
 		}
 
-		public static bool DateBaseLoad()
+		public static bool DataBaseLoad()
 		{
 			try
 			{
@@ -183,7 +183,7 @@ namespace Velbera.Droid
 			}
 			catch (Exception e)
 			{
-				Console.WriteLine("DateBaseLoad Error:\r\n" + e);
+				Console.WriteLine("DataBaseLoad Error:\r\n" + e);
 				return false;
 			}
 		}

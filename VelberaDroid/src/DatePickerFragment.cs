@@ -18,7 +18,7 @@ namespace Velbera.Droid
         /// Static, so a date given to one instance carries over to later dialogs until another date
         /// replaces it.
         /// </summary>
-        public static DateTime? oldFrag;
+        public static DateTime? oldDate;
         
         Action<DateTime> _dateSelectedHandler = delegate { };
         
@@ -33,7 +33,7 @@ namespace Velbera.Droid
             var frag = new DatePickerFragment{ _dateSelectedHandler = onDateSelected };
             // A null oldTime keeps the previous remembered date instead of clearing it.
             if(oldTime != null)
-                oldFrag = DateTime.Parse(oldTime);
+                oldDate = DateTime.Parse(oldTime);
             return frag;
         }
 
@@ -41,7 +41,7 @@ namespace Velbera.Droid
         {
             // The platform dialog counts months from 0, hence the minus one below and the plus one
             // in OnDateSet; e.g. March 2021 is passed as 2021, 2.
-            var currentDate = oldFrag ?? DateTime.Now;
+            var currentDate = oldDate ?? DateTime.Now;
             DatePickerDialog dialog;
             // The themed dialog is used only above API level 19.
             if(Build.VERSION.SdkInt > BuildVersionCodes.Kitkat)

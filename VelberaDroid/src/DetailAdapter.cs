@@ -112,14 +112,14 @@ namespace Velbera.Droid
 			if (viewType == 1)
 			{
 				// Replace the contents of the view with that element
-				var DetailImageHolder = holder as DetailImageHolder;
+				var imageHolder = holder as DetailImageHolder;
 
 				// The urlpic value is passed as is to DataFile.LoadImage.
-				DetailImageHolder.Image.SetImageBitmap(DataFile.LoadImage(GetInfo.ElementAt(position).Value));
+				imageHolder.Image.SetImageBitmap(DataFile.LoadImage(GetInfo.ElementAt(position).Value));
 			}
 			else if (viewType == 2)
 			{
-				var DetailWebHolder = holder as DetailWebHolder;
+				var webHolder = holder as DetailWebHolder;
 
 				// HTML values are file names relative to the "pia" folder under DataFile.path, for
 				// example DataFile.path/pia/page.htm.
@@ -127,30 +127,30 @@ namespace Velbera.Droid
 				// When the file is missing, a blank page replaces whatever the recycled WebView showed.
 				if (DataFile.FileExists(pathFile))
 				{
-					DetailWebHolder.webview.LoadUrl("file://" + pathFile);
+					webHolder.webview.LoadUrl("file://" + pathFile);
 				}
 				else
 				{
-					DetailWebHolder.webview.LoadUrl("about:blank");
+					webHolder.webview.LoadUrl("about:blank");
 				}
 			}
 			else
 			{
 				// Replace the contents of the view with that element
-				var DetailHolder = holder as DetailHolder;
+				var detailHolder = holder as DetailHolder;
 
 				if (Global.DataBaseSettings != null)
 				{
 					// The title is the display name of the field whose Id equals the key, or the key
 					// when no field has it.
-					DetailHolder.Title.Text = Global.DataBaseSettings.Fields.Field.FirstOrDefault(x => x.Id == GetInfo.ElementAt(position).Key)?.Name ?? GetInfo.ElementAt(position).Key;
+					detailHolder.Title.Text = Global.DataBaseSettings.Fields.Field.FirstOrDefault(x => x.Id == GetInfo.ElementAt(position).Key)?.Name ?? GetInfo.ElementAt(position).Key;
 				}
 				else
 				{
-					DetailHolder.Title.Text = GetInfo.ElementAt(position).Key;
+					detailHolder.Title.Text = GetInfo.ElementAt(position).Key;
 				}
 
-				DetailHolder.TitleSub.Text = string.Empty;
+				detailHolder.TitleSub.Text = string.Empty;
 
 				// For "new", "vendor" and "resolution", the stored value is a code. The text shown
 				// is the Text of the option whose Val equals that code, and it stays empty if no
@@ -164,7 +164,7 @@ namespace Velbera.Droid
 
 							if (GetInfo.ElementAt(position).Value != null && Global.DataBaseSettings.Fields.Field.FirstOrDefault(x => x.Id == GetInfo.ElementAt(position).Key).Options.Option.FirstOrDefault(x => x.Val == GetInfo.ElementAt(position).Value) != null)
 							{
-								DetailHolder.TitleSub.Text = Global.DataBaseSettings.Fields.Field.FirstOrDefault(x => x.Id == GetInfo.ElementAt(position).Key).Options.Option.FirstOrDefault(x => x.Val == GetInfo.ElementAt(position).Value).Text.UppercaseFirst();
+								detailHolder.TitleSub.Text = Global.DataBaseSettings.Fields.Field.FirstOrDefault(x => x.Id == GetInfo.ElementAt(position).Key).Options.Option.FirstOrDefault(x => x.Val == GetInfo.ElementAt(position).Value).Text.UppercaseFirst();
 							}
 						}
 					}
@@ -173,7 +173,7 @@ namespace Velbera.Droid
 				{
 					// Every other field shows its raw value with the first letter raised to upper
 					// case.
-					DetailHolder.TitleSub.Text = GetInfo.ElementAt(position).Value.UppercaseFirst();
+					detailHolder.TitleSub.Text = GetInfo.ElementAt(position).Value.UppercaseFirst();
 				}
 			}
 		}

@@ -26,13 +26,13 @@ namespace Velbera.Droid
 		/// <summary>
 		/// The click indices below depend on its order.
 		/// </summary>
-		List<string> Item { get; set; }
+		List<string> Items { get; set; }
 
 		public FragmentBuyFullVersion(Android.Support.V7.App.AppCompatActivity context)
 		{
 			this.context = context;
 
-			Item = new List<string>()
+			Items = new List<string>()
 				{
 					context.GetString(Resource.String.full_version_item1),
 					context.GetString(Resource.String.full_version_item2),
@@ -56,7 +56,7 @@ namespace Velbera.Droid
 			mLayoutManager = new LinearLayoutManager(context);
 			mRecyclerView.SetLayoutManager(mLayoutManager);
 
-			mAdapter = new DefaultAdapter(context, Item);
+			mAdapter = new DefaultAdapter(context, Items);
 
 			mAdapter.ItemClick += (object sender, int position) => {
 
@@ -131,8 +131,8 @@ namespace Velbera.Droid
 				((MainActivity)context).ToolbarLoad(typeof(FragmentBuyFullVersion));
 			}
 
-			// Reassigned on every resume so a replaced Item list is picked up.
-			mAdapter.Items = Item;
+			// Reassigned on every resume so a replaced Items list is picked up.
+			mAdapter.Items = Items;
 			mAdapter.NotifyDataSetChanged();
 
 			base.OnResume();

@@ -62,12 +62,12 @@ namespace Velbera.Droid
 
 			ButtonChoiceOfKindOfActivityCrop.Click += delegate
 			{
-				(context as RegistrationActivity).ShowFragment(typeof(FragmentKindOfActivityList), Global.ButtonKindOfActivityCrops, 1);
+				(context as RegistrationActivity).ShowFragment(typeof(FragmentKindOfActivityList), Global.KindOfActivityCrops, 1);
 			};
 
 			ButtonChoiceOfKindOfActivityAny.Click += delegate
 			{
-				(context as RegistrationActivity).ShowFragment(typeof(FragmentKindOfActivityList), Global.ButtonKindOfActivityAnys, 2);
+				(context as RegistrationActivity).ShowFragment(typeof(FragmentKindOfActivityList), Global.KindOfActivityAnys, 2);
 			};
 
 			return v;

@@ -114,11 +114,11 @@ namespace Velbera.Droid
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
 		{
-			RegionNormalHolder vhh = holder as RegionNormalHolder;
+			RegionNormalHolder regionHolder = holder as RegionNormalHolder;
 
-            vhh.Title.Text = Items[position].Name;
+            regionHolder.Title.Text = Items[position].Name;
             // Invisible rather than Gone, so the row keeps its width whether ticked or not.
-            vhh.Check.Visibility = Items[position].IsSelected ? ViewStates.Visible : ViewStates.Invisible;
+            regionHolder.Check.Visibility = Items[position].IsSelected ? ViewStates.Visible : ViewStates.Invisible;
 		}
 
 		public override int ItemCount

@@ -19,7 +19,7 @@ namespace Velbera.Droid
 		DefaultAdapter mAdapter;
 		RecyclerView.LayoutManager mLayoutManager;
 
-		List<string> Item { get; set; }
+		List<string> Items { get; set; }
 
 		public FragmentSettings(AppCompatActivity context)
 		{
@@ -28,7 +28,7 @@ namespace Velbera.Droid
 			// Order matters because the click handler maps positions to actions: 0 is item3 for
 			// browse settings, 1 is item2 for search, 2 is item4 for detail, and 3 is item5 for a
 			// full reload.
-			Item = new List<string>()
+			Items = new List<string>()
 				{
 
 					context.GetString(Resource.String.item3),
@@ -59,7 +59,7 @@ namespace Velbera.Droid
 			mLayoutManager = new LinearLayoutManager(context);
 			mRecyclerView.SetLayoutManager(mLayoutManager);
 
-			mAdapter = new DefaultAdapter(context, Item);
+			mAdapter = new DefaultAdapter(context, Items);
 
 			mAdapter.ItemClick += (object sender, int position) =>
 			{

@@ -16,7 +16,7 @@ namespace Velbera.Droid
 	/// Launcher entry. NoHistory drops it from the back stack, so back from the next screen does
 	/// not return here.
 	/// </summary>
-	[Android.App.ActivityAttribute (MainLauncher= true, 
+	[Activity (MainLauncher= true, 
 		Theme = "@style/MyTheme.Splash",
 		Label = "@string/app_name", Icon = "@drawable/icon",
 		NoHistory = true,  ScreenOrientation= ScreenOrientation.Portrait)]
@@ -40,10 +40,10 @@ namespace Velbera.Droid
 				// next screen.
 				Global.LoadData("GoogleplayPia");
 				DataBase.Load ("pia_s.xml", "pia_bd.xml");
-				DataFile.DateBaseLoad ();
+				DataFile.DataBaseLoad ();
 				Global.DeviceId = Settings.Secure.GetString (Android.App.Application.Context.ContentResolver, Settings.Secure.AndroidId);
-				bool int_check = Statics.IsPlayServicesAvailable (this);
-				if (int_check) {
+				bool playServicesAvailable = Statics.IsPlayServicesAvailable (this);
+				if (playServicesAvailable) {
 					try
 					{
 					InstanceID instanceID = InstanceID.GetInstance(this);

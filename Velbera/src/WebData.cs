@@ -401,10 +401,10 @@ namespace Velbera
                 Global.KindOfActivityLivestocks = _parseDataForRegistration(document, "1");
 
                 // должность в хозяйтсве
-                Global.ButtonKindOfActivityCrops = _parseDataForRegistration(document, "2");
+                Global.KindOfActivityCrops = _parseDataForRegistration(document, "2");
 
                 // должность в компании или ассоциации
-                Global.ButtonKindOfActivityAnys = _parseDataForRegistration(document, "3");
+                Global.KindOfActivityAnys = _parseDataForRegistration(document, "3");
 
                 return true;
             }

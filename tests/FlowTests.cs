@@ -3,8 +3,8 @@ using Xunit;
 
 namespace Velbera.Tests
 {
-    /// <summary>The jobs that the joins and mends (issue 7) let run, each through the device.</summary>
-    public class JoinsTests
+    /// <summary>Jobs across restarts and the drawer: favourites kept, the partial load, each drawer screen, full version and the token refresh, each through the device.</summary>
+    public class FlowTests
     {
         [Fact]
         public void RestartKeepsFavouritesAndOpensMain()
